@@ -252,6 +252,8 @@ namespace Brittle2.Tests
                 runner.Game.saveData(6);
                 Assert.Equal("6", GameRunner.ReadSave());
                 Assert.Equal(5, runner.MapSelection.getLastMapOpened());
+                runner.Game.saveData(2);
+                Assert.Equal("6", GameRunner.ReadSave());
             }
         }
 

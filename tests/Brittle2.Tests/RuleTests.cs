@@ -123,20 +123,6 @@ namespace Brittle2.Tests
         }
 
         [Fact]
-        public void ReachingTheGoalNeverLowersTheSavedProgress()
-        {
-            using (GameRunner runner = new GameRunner("5"))
-            {
-                runner.Press(GameRunner.A, GameRunner.A);
-                runner.Play("RRRRRDDLLLLLUU");
-                runner.Step(45);
-                Assert.Equal(1, runner.CurrentMap);
-                Assert.Equal("5", GameRunner.ReadSave());
-                Assert.Equal(4, runner.MapSelection.getLastMapOpened());
-            }
-        }
-
-        [Fact]
         public void TheTrialCapsTheMapListAndStartLastMapAtTheFifthMap()
         {
             using (GameRunner runner = new GameRunner("9"))
