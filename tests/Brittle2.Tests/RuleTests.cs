@@ -164,11 +164,14 @@ namespace Brittle2.Tests
                     runner.Press(GameRunner.Down, GameRunner.A);
                     Assert.Equal(35, runner.CurrentMap);
                     List<Enemy> enemies = runner.Enemies;
-                    runner.Play(enemies[1].getCurrentTile() == runner.Tiles[5]
-                        ? "RRDURRDDLLLLUUUURRRRRRRRRDDDDLLLLUUUURRDDRRDDLLLLULRULUULLLLDDR"
-                        : enemies[0].getCurrentTile() == runner.Tiles[9]
-                        ? "RRDDLLUURRRRDDRRRUUUURRDDDDLLLLULUUULLLLDDRRDDUDRRLRRULURRRUURR"
-                        : "RLDUUURRDDDDRRRUUUURRDDLLLDDLLUURRRDDRRUUUURRDDLLUULLRLLDUDRLUL");
+                    int start = (enemies[0].getCurrentTile() == runner.Tiles[9] ? 0 : 2) + (enemies[1].getCurrentTile() == runner.Tiles[5] ? 0 : 1);
+                    runner.Play(new[]
+                    {
+                        "UDUUDDDURURLURRRRDURRDRDURULLLLDDDLUDULLLDDLURRURRURLULLLDDDDURURRRDURR",
+                        "RRDDRRUULLUURRRRRDDLLUURRDDLLLLLDLDUUUURRRDRDRRRURLDDDLLLLLLLUUUUDURR",
+                        "RRDLUULRURRRDDRDDULUUULLLDURRRRRLRRRRDULLLLDLDLLLULDDRRURRLRRRRDDRRU",
+                        "URRURRRDDDDRRUULLDLDLLUUUURRRRRDDLLLLLDDRRRUURRDRLRURLUULLLDDLUDDDU"
+                    }[start]);
                     runner.Step(3);
                     Assert.Equal("GameWon", runner.State);
                     runner.Press(GameRunner.A);
