@@ -89,9 +89,12 @@ namespace Brittle2.Tests
             Step();
         }
 
+        // Tilts the left stick's axis (0: x, 1: y, down positive) and lets it go.
         public void Stick(int axis, short value)
         {
             SDL_JoystickSetVirtualAxis(pad, axis, value);
+            Step(2);
+            SDL_JoystickSetVirtualAxis(pad, axis, 0);
             Step(2);
         }
 

@@ -31,7 +31,8 @@ namespace Brittle2.Tests
             {
                 runner.Press(GameRunner.A, GameRunner.Down);
                 Assert.Equal(new Point(101, 121), runner.Get<Point>("currentSelection"));
-                runner.Press(GameRunner.Up, GameRunner.Up);
+                runner.Stick(1, -32000);
+                runner.Stick(1, -32000);
                 Assert.Equal(new Point(101, 361), runner.Get<Point>("currentSelection"));
             }
         }
