@@ -148,8 +148,8 @@ namespace Brittle2
         {
             Rectangle mouse = new Rectangle((int)location.X, (int)location.Y,1,1);
             Rectangle oneMap = new Rectangle((int)oneMapSelectionLocation.X - 3, (int)oneMapSelectionLocation.Y - 3, 236, 30);
-            Rectangle multiplay = new Rectangle((int)oneMapSelectionLocation.X - 3, (int)oneMapSelectionLocation.Y + 55, 236, 30);
-            Rectangle speedy = new Rectangle((int)oneMapSelectionLocation.X - 3, (int)oneMapSelectionLocation.Y + 113, (int)font.MeasureString(movementSpeed).X + 20, 30);
+            Rectangle multiplay = new Rectangle((int)oneMapSelectionLocation.X - 3, (int)oneMapSelectionLocation.Y + 37, 236, 30);
+            Rectangle speedy = new Rectangle((int)oneMapSelectionLocation.X - 3, (int)oneMapSelectionLocation.Y + 65, (int)font.MeasureString(movementSpeed).X + 20, 30);
             if (oneMap.Contains(mouse))//toggles options
             {
                 if (!multiplayer)

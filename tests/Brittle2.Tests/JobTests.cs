@@ -96,6 +96,9 @@ namespace Brittle2.Tests
                 Assert.Equal("Start", runner.State);
                 runner.Press(GameRunner.Down, GameRunner.Down, GameRunner.A, GameRunner.B);
                 Assert.Equal("Start", runner.State);
+                runner.MapSelection.selectMap(new Vector2(530, 110));
+                Assert.Equal("Speed: Slow", GameRunner.Get<string>(runner.MapSelection, "movementSpeed"));
+                Assert.False(runner.MapSelection.isMultiplayer());
             }
         }
 
