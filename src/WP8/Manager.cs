@@ -341,6 +341,7 @@ namespace Brittle2
                             if (fadeValue >= 1.0f)
                             {
                                 LoadMap(currentMap += 1);
+                                isFading = true;
                             }
                             //Case where the level has loaded, continue with game
                             if (fadeValue <= 0.0f)
@@ -659,12 +660,12 @@ namespace Brittle2
             backgroundMusicInstance.Play();
 
             //These just set them blank so they can be set to a new map
-            tileList.Clear();
-            enemyList.Clear();
             foreach (Tile tile in tileList)
             {
                 tile.deleteSoundEffect();
             }
+            tileList.Clear();
+            enemyList.Clear();
             tileList = new List<Tile>();
             enemyList = new List<Enemy>();
             System.GC.Collect();

@@ -50,6 +50,9 @@ namespace Brittle2.Tests
                 runner.Step(45);
                 Assert.Equal("InGame", runner.State);
                 Assert.Equal(1, runner.CurrentMap);
+                Assert.True(runner.Manager.checkIfFading());
+                runner.Step(25);
+                Assert.False(runner.Manager.checkIfFading());
                 Assert.Equal(0, runner.Meter);
                 Assert.Equal("2", GameRunner.ReadSave());
                 Assert.Equal(1, runner.MapSelection.getLastMapOpened());
