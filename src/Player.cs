@@ -298,7 +298,7 @@ namespace Brittle2
                     {
                         foreach (Enemy e in enemies)
                         {
-                            if (t.checkIfNeighbor(e.getCurrentTile()))
+                            if (e.checkIfNextTileSelected() == false && t.checkIfNeighbor(e.getCurrentTile()))
                             {
                                 e.setTile(t, t.getLocation());
                                 e.setNextTileSelected();

@@ -55,6 +55,15 @@ namespace Brittle2.Tests
             enemy.setFirstTile(row[5], row[5].getPlayerLocation());
             enemy.updateLocation(row[0], row);
             Assert.Same(row[6], enemy.getCurrentTile());
+
+            Player player = new Player(null);
+            player.setFirstTile(row[0], row[0].getPlayerLocation());
+            Enemy other = new Enemy(null);
+            enemy.setFirstTile(row[2], row[2].getPlayerLocation());
+            other.setFirstTile(row[4], row[4].getPlayerLocation());
+            player.updateEnemies(new List<Enemy> { enemy, other }, row);
+            Assert.Same(row[1], enemy.getCurrentTile());
+            Assert.Same(row[3], other.getCurrentTile());
         }
 
         [Fact]
