@@ -266,6 +266,7 @@ namespace Brittle2
 
             if (lastXAdjust >= maxXAdjust)
             {
+                lastXAdjust = 0;
                 if (xAdjustUp)
                 {
                     pointerXAdjust++;
@@ -1534,6 +1535,10 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
             StorageDevice.BeginShowSelector(delegate(IAsyncResult asyncResult)
             {
                 StorageDevice device = StorageDevice.EndShowSelector(asyncResult);
+                if (device == null)
+                {
+                    return;
+                }
 
                 device.BeginOpenContainer("Brittle save file", delegate(IAsyncResult async2)
                 {
