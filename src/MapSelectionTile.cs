@@ -30,7 +30,7 @@ namespace Brittle2
             this.font = font;
             this.background = background;
             this.background2 = background2;
-            tileColor = new Color(1300 + (mapNumber * 3), 60 + (mapNumber * 5), 30 + (mapNumber * 10));
+            tileColor = new Color(130 + (mapNumber * 3), 60 + (mapNumber * 5), 30 + (mapNumber * 10));
         }
 
         public void draw(GameTime gameTime, SpriteBatch spriteBatch)
@@ -51,7 +51,7 @@ namespace Brittle2
 
         public bool clicked(Vector2 clickLocation)
         {
-            Rectangle clickRectangle = new Rectangle((int)location.X - 10, (int)location.Y - 8, 200, 40);
+            Rectangle clickRectangle = new Rectangle((int)location.X + 40, (int)location.Y - 8, 200, 40);
             if (clickRectangle.Contains(new Point((int)clickLocation.X, (int)clickLocation.Y)))
             {
                 return true;
@@ -90,7 +90,7 @@ namespace Brittle2
             }
             else
             {
-                tileColor = new Color(1300 + (mapNumber * 3), 60 + (mapNumber * 5), 30 + (mapNumber * 10));
+                tileColor = new Color(130 + (mapNumber * 3), 60 + (mapNumber * 5), 30 + (mapNumber * 10));
             }
             
         }
