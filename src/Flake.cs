@@ -40,7 +40,7 @@ namespace Brittle2
                 }
             }
 
-            for (int j = 0; j < newPositions.Count; j++)
+            for (int j = newPositions.Count - 1; j >= 0; j--)
                 {
                     if (newPositions[j] - originalPositions[j] >= 50)
                     {

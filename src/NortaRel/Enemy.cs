@@ -38,7 +38,7 @@ namespace Brittle2
         {
             enemy = image;
             Random rand = new Random();
-            switch (rand.Next(2))
+            switch (rand.Next(3))
             {
                 case 1:
                     offset.X = 5;

@@ -39,7 +39,7 @@ namespace Brittle2
                     positionsY[i] -= (speedY[i] + 2);
                 }
             }
-            for (int i = 0; i < positionsX.Count; i++)
+            for (int i = positionsX.Count - 1; i >= 0; i--)
             {
                 if (positionsX[i] < -15 || positionsY[i] < -15)
                 {
@@ -66,7 +66,7 @@ namespace Brittle2
             int x = rand.Next(1,16);
             positionsX.Add(815+10*x);
             positionsY.Add(x * 80);
-            int z = rand.Next(1, 2);
+            int z = rand.Next(1, 3);
             if (z == 1)
             {
                 layer.Add(.75f);

@@ -253,7 +253,7 @@ namespace Brittle2
             {
                 setLocation(new Vector2(870, 400));
             }
-            nextPosition();
+            setNextDestination();
         }
 
         public void nextPosition()
