@@ -229,7 +229,7 @@ namespace Brittle2
             List<int> lastMap = new List<int>();
             foreach (String s in data)
             {
-                lastMap.Add((int)Convert.ToInt16(s));
+                lastMap.Add(Convert.ToInt16(s));
             }
 
             if (lastMap.Count != 0)
@@ -1222,11 +1222,11 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
 
                         GraphicsDevice.Clear(Color.CornflowerBlue);
                         spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend);
-                        spriteBatch.Draw(startButton, new Vector2(this.startLocation.X, this.startLocation.Y), new Rectangle?(new Rectangle(0, 0, startButton.Width, startButton.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                        spriteBatch.Draw(startLastMapButton, new Vector2(this.startLastLocation.X, this.startLastLocation.Y), new Rectangle?(new Rectangle(0, 0, startLastMapButton.Width, startLastMapButton.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                        spriteBatch.Draw(mapSelect, new Vector2(this.mapSelectLocation.X, this.mapSelectLocation.Y), new Rectangle?(new Rectangle(0, 0, mapSelect.Width, mapSelect.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                        spriteBatch.Draw(instructionsButton, new Vector2(this.instructionsLocation.X, this.instructionsLocation.Y), new Rectangle?(new Rectangle(0, 0, instructionsButton.Width, instructionsButton.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                        spriteBatch.Draw(exitButton, new Vector2(this.exitLocation.X, this.exitLocation.Y), new Rectangle?(new Rectangle(0, 0, exitButton.Width, exitButton.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(startButton, new Vector2(this.startLocation.X, this.startLocation.Y), new Rectangle(0, 0, startButton.Width, startButton.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(startLastMapButton, new Vector2(this.startLastLocation.X, this.startLastLocation.Y), new Rectangle(0, 0, startLastMapButton.Width, startLastMapButton.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(mapSelect, new Vector2(this.mapSelectLocation.X, this.mapSelectLocation.Y), new Rectangle(0, 0, mapSelect.Width, mapSelect.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(instructionsButton, new Vector2(this.instructionsLocation.X, this.instructionsLocation.Y), new Rectangle(0, 0, instructionsButton.Width, instructionsButton.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(exitButton, new Vector2(this.exitLocation.X, this.exitLocation.Y), new Rectangle(0, 0, exitButton.Width, exitButton.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
                         drawImage("background", titleLocation, .7f);
                         manager.drawBackground(spriteBatch);
                         flakes.draw(spriteBatch);
@@ -1262,7 +1262,7 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
                         }
                         else
                         {
-                            spriteBatch.Draw(Content.Load<Texture2D>(@"images\pointer"), new Vector2(currentSelection.X + 100 + pointerXAdjust, currentSelection.Y + 10), new Rectangle?(new Rectangle(0, 0, 20, 20)), Color.White, MathHelper.Pi, new Vector2(10, 10), 1f, SpriteEffects.None, 0);
+                            spriteBatch.Draw(Content.Load<Texture2D>(@"images\pointer"), new Vector2(currentSelection.X + 100 + pointerXAdjust, currentSelection.Y + 10), new Rectangle(0, 0, 20, 20), Color.White, MathHelper.Pi, new Vector2(10, 10), 1f, SpriteEffects.None, 0);
                         }
 
                         playerMapSelect.draw(gameTime, spriteBatch);
@@ -1317,20 +1317,20 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
         public void drawImage(string image, Vector2 location, float layer)
         {
             Texture2D loadedImage = this.Content.Load<Texture2D>(@"images\" + image);
-            spriteBatch.Draw(loadedImage, location, new Rectangle?(new Rectangle(0, 0, loadedImage.Width, loadedImage.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
+            spriteBatch.Draw(loadedImage, location, new Rectangle(0, 0, loadedImage.Width, loadedImage.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
 
         }
 
         public void drawImage(string image, Vector2 location, float layer, SpriteBatch spriteBatch)
         {
             Texture2D loadedImage = this.Content.Load<Texture2D>(@"images\" + image);
-            spriteBatch.Draw(loadedImage, location, new Rectangle?(new Rectangle(0, 0, loadedImage.Width, loadedImage.Height)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
+            spriteBatch.Draw(loadedImage, location, new Rectangle(0, 0, loadedImage.Width, loadedImage.Height), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
         }
 
         public void drawImage(string image, Vector2 location, float layer, SpriteBatch spriteBatch, Color color)
         {
             Texture2D loadedImage = this.Content.Load<Texture2D>(@"images\" + image);
-            spriteBatch.Draw(loadedImage, location, new Rectangle?(new Rectangle(0, 0, loadedImage.Width, loadedImage.Height)), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
+            spriteBatch.Draw(loadedImage, location, new Rectangle(0, 0, loadedImage.Width, loadedImage.Height), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, layer);
         }
         public void drawImage(string image, Vector2 location, float layer, Color color)
         {
@@ -1557,7 +1557,7 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
 
                                     foreach (String s in data)
                                     {
-                                        lastMap.Add((int)Convert.ToInt16(s));
+                                        lastMap.Add(Convert.ToInt16(s));
                                     }
 
                                     saveData(lastMap[0]);
