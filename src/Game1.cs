@@ -1023,10 +1023,10 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
                             manager.Enabled = false;
                             manager.Visible = false;
 
-                            Rectangle retryButt = new Rectangle(250, 80, this.retryButton.Width, this.retryButton.Height);
-                            Rectangle quitButto = new Rectangle(250, 280, this.gameOverQuit.Width, this.gameOverQuit.Height);
+                            Rectangle gameOverRetryRect = new Rectangle(250, 80, this.retryButton.Width, this.retryButton.Height);
+                            Rectangle gameOverQuitRect = new Rectangle(250, 280, this.gameOverQuit.Width, this.gameOverQuit.Height);
 
-                            if (retryButt.Contains(selectionRect))
+                            if (gameOverRetryRect.Contains(selectionRect))
                             {
                                 playSound(0);
                                 gameState = GameState.InGame;
@@ -1034,7 +1034,7 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
                                 manager.Enabled = true;
                                 manager.Visible = true;
                             }
-                            else if (quitButto.Contains(selectionRect))
+                            else if (gameOverQuitRect.Contains(selectionRect))
                             {
                                 playSound(0);
                                 changeState(1);
@@ -1104,8 +1104,8 @@ new Vector2(manager.getPlayer().getCurrentTile().getLocation().X + 70, manager.g
                             manager.Enabled = false;
                             manager.Visible = false;
 
-                            Rectangle quitB = new Rectangle(250, 280, this.gameOverQuit.Width, this.gameOverQuit.Height);
-                            if (quitB.Contains(selectionRect))
+                            Rectangle gameWonQuitRect = new Rectangle(250, 280, this.gameOverQuit.Width, this.gameOverQuit.Height);
+                            if (gameWonQuitRect.Contains(selectionRect))
                             {
                                 playSound(0);
                                 changeState(1);
