@@ -38,7 +38,7 @@ namespace Brittle2
 
         public override void Initialize()
         {
-            font = Game.Content.Load<SpriteFont>(@"fonts\score");
+            font = Game.Content.Load<SpriteFont>(@"fonts\Score");
 
             base.Initialize();
         }
