@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Brittle2.Tests
 {
-    // The rules that the jobs rest on.
+    // The rules that play rests on.
     public class RuleTests
     {
         static Tile NewTile(int type, int column, int row)

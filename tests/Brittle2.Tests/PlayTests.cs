@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Brittle2.Tests
 {
-    // One test for each of the game's jobs, played through Game1 with a gamepad.
-    public class JobTests
+    // A test for each thing the game does, played through Game1 with a gamepad.
+    public class PlayTests
     {
         [Fact]
         public void StartOnTheSplashScreenOpensTheMainMenuWithLoopingMusic()
