@@ -208,8 +208,7 @@ namespace Brittle2
             else
             {
                 Random rand = new Random();
-                int number = 0;
-                number = rand.Next(tile.getNeighbors().Count);
+                int number = rand.Next(tile.getNeighbors().Count);
                 setTile(tile.getNeighbors()[number], tile.getNeighbors()[number].getLocation());
             }
             if (tile.isScaling())

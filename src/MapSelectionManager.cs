@@ -239,16 +239,14 @@ namespace Brittle2
 
         public void drawImage(String image, Vector2 location)
         {
-            Texture2D texture;
-            texture = Game.Content.Load<Texture2D>("images\\" + image);
+            Texture2D texture = Game.Content.Load<Texture2D>("images\\" + image);
             spriteBatch.Draw(texture, location, new Rectangle(0, 0, texture.Width, texture.Height),
                 Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 1f);
         }
 
         public void drawImage(String image, Vector2 location, Color color)
         {
-            Texture2D texture;
-            texture = Game.Content.Load<Texture2D>("images\\" + image);
+            Texture2D texture = Game.Content.Load<Texture2D>("images\\" + image);
             spriteBatch.Draw(texture, location, new Rectangle(0, 0, texture.Width, texture.Height),
                 color, 0, Vector2.Zero, 1f, SpriteEffects.None, 1f);
         }

@@ -163,12 +163,10 @@ namespace Brittle2
         public void update(GameTime gameTime)
         {
             lastTimeMoved += gameTime.ElapsedGameTime.Milliseconds;
-            Vector2 change;
             if (lastTimeMoved >= maxDifferenceMovement)
             {
                 lastTimeMoved = 0;
-                change = new Vector2(0
-                    , 0);
+                Vector2 change = new Vector2(0, 0);
 
                 if (positionSet == false)
                 {
