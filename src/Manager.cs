@@ -17,7 +17,7 @@ namespace Brittle2
         private Texture2D meterBackground;
         private Texture2D ingameBackground;
         private Texture2D ingameBackground2;
-        private Texture2D ingameBackground23;
+        private Texture2D ingameBackground234;
         private Texture2D quitButton;
         private Texture2D nextMapFade;
 		private SpriteBatch spriteBatch;
@@ -121,7 +121,7 @@ namespace Brittle2
             tileMoveBridgeInstance = tileMoveBridge.CreateInstance();
 		    ingameBackground = Game.Content.Load<Texture2D>("images\\ingamebackground");
             ingameBackground2 = Game.Content.Load<Texture2D>("images\\ingamebackground2");
-            ingameBackground23 = Game.Content.Load<Texture2D>("images\\ingamebackground234");
+            ingameBackground234 = Game.Content.Load<Texture2D>("images\\ingamebackground234");
             nextMapFade = Game.Content.Load<Texture2D>("images\\ingamebackground");
 
 			flake = new Flake(Game.Content.Load<Texture2D>("images\\flake"));
@@ -433,7 +433,7 @@ namespace Brittle2
 
                 //Draw the background
                 spriteBatch.Draw(ingameBackground, new Vector2(0, 0), new Rectangle(0, 0, 800, 480), new Color(backgroundColorR, backgroundColorG, backgroundColorB), 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0.9f);
-                spriteBatch.Draw(ingameBackground23, new Vector2(0, 0), new Rectangle(0, 0, 800, 480), Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0.8f);
+                spriteBatch.Draw(ingameBackground234, new Vector2(0, 0), new Rectangle(0, 0, 800, 480), Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0.8f);
 
                 //Draw fade transition
                 spriteBatch.Draw(nextMapFade, Vector2.Zero, new Rectangle(0, 0, 800, 480), new Color(0.0f, 0, 0, fadeValue), 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0.02f);
